@@ -1,0 +1,33 @@
+using Core.Container.Attributes;
+using Core.Protobuf.Common;
+using Mobile.Domain.Connection;
+
+namespace Mobile.Connection.Connection.CId.Translators
+{
+    /// <summary>
+    /// Known error responses become an Error with the server code and a localized message.
+    /// </summary>
+    [Export(typeof(ICIdErrorTranslator))]
+    public class CIdErrorTranslator : ErrorTranslatorBase<Error>, ICIdErrorTranslator
+    {
+        protected readonly ICIdErrorMessageTranslator IcIdErrorMessageTranslator;
+
+        public CIdErrorTranslator(ICIdErrorMessageTranslator icIdErrorMessageTranslator)
+        {
+            IcIdErrorMessageTranslator = icIdErrorMessageTranslator;
+        }
+
+        /// <summary>
+        /// Used when the failed response is not an error response at all.
+        /// </summary>
+        protected override Error CreateDefaultError()
+        {
+            return new CIdConnectionError();
+        }
+
+        protected override Error Translate(IErrorResponse errorResponse)
+        {
+            return new Error(errorResponse.ErrorCode, IcIdErrorMessageTranslator.GetUserFriendlyMessage(errorResponse));
+        }
+    }
+}
