@@ -1,0 +1,5 @@
+namespace Mobile.Connection.Connection.Channel.Messages;
+
+public interface IOutboundPipelineMessage
+{
+}

@@ -1,0 +1,5 @@
+namespace Mobile.Connection.Handlers.InboundAndOutbound.ReadLoop;
+
+public interface IReadLoopInboundHandler : IInboundHandler
+{
+}

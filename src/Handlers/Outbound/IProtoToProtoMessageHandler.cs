@@ -1,0 +1,5 @@
+namespace Mobile.Connection.Handlers.Outbound;
+
+public interface IProtoToProtoMessageHandler : IOutboundHandler
+{
+}

@@ -1,0 +1,7 @@
+namespace Mobile.Connection.Maintenance;
+
+/// <summary> Handed in by the app. </summary>
+public interface IMaintenanceErrorResponseEventSource
+{
+    void RaiseMaintenanceErrorResponseReceivedIfNeeded(string errorCode);
+}

@@ -1,0 +1,5 @@
+namespace Mobile.Connection.Connection.PipelineFactories;
+
+public interface ICIdPipelineFactory : IPipelineFactory
+{
+}

@@ -1,0 +1,29 @@
+using System;
+using Mobile.Connection.Connection.Channel.Messages;
+using Mobile.Connection.Connection.ServerRequests;
+using Mobile.Domain.Connection;
+
+namespace Mobile.Connection.Connection.PipelineManagement;
+
+public interface IPipelineManager
+{
+    event Action Authenticated;
+
+    event Action<PipelineFailureMessage> PipelineFailureMessageReceived;
+
+    event Action<ReceivedResponseOrEventPipelineMessage> PipelineMessageReceived;
+
+    event Action<ConnectionEndPoint> Connected;
+
+    event Action<DisconnectReason> Disconnected;
+
+    ConnectionState State { get; }
+
+    void Connect(ConnectToEndPointMessage connectToEndPointMessage);
+
+    void Disconnect(DisconnectReason disconnectReason);
+
+    void SendMessage(IOutboundPipelineMessage message);
+
+    IServerRequest SendRequest(object request);
+}

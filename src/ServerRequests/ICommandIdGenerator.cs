@@ -1,0 +1,6 @@
+namespace Mobile.Connection.Connection.ServerRequests;
+
+public interface ICommandIdGenerator
+{
+    int? GetNext();
+}

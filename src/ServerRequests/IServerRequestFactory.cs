@@ -1,0 +1,10 @@
+using Mobile.Connection.Handlers.Inbound;
+
+namespace Mobile.Connection.Connection.ServerRequests;
+
+public interface IServerRequestFactory
+{
+    IServerRequest CreateServerRequest(int? commandId, IFinalInboundHandler finalHandler);
+
+    IServerRequest CreateDisconnectedServerRequest();
+}
