@@ -10,11 +10,11 @@ namespace Mobile.Connection.Connection.CId.Translators
     [Export(typeof(ICIdErrorTranslator))]
     public class CIdErrorTranslator : ErrorTranslatorBase<Error>, ICIdErrorTranslator
     {
-        protected readonly ICIdErrorMessageTranslator IcIdErrorMessageTranslator;
+        protected readonly ICIdErrorMessageTranslator ErrorMessageTranslator;
 
-        public CIdErrorTranslator(ICIdErrorMessageTranslator icIdErrorMessageTranslator)
+        public CIdErrorTranslator(ICIdErrorMessageTranslator errorMessageTranslator)
         {
-            IcIdErrorMessageTranslator = icIdErrorMessageTranslator;
+            ErrorMessageTranslator = errorMessageTranslator;
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Mobile.Connection.Connection.CId.Translators
 
         protected override Error Translate(IErrorResponse errorResponse)
         {
-            return new Error(errorResponse.ErrorCode, IcIdErrorMessageTranslator.GetUserFriendlyMessage(errorResponse));
+            return new Error(errorResponse.ErrorCode, ErrorMessageTranslator.GetUserFriendlyMessage(errorResponse));
         }
     }
 }
