@@ -3,7 +3,6 @@ using Core.Container.Attributes;
 using Core.Protobuf.Common;
 using Core.Tools.Extensions;
 using Mobile.LocalizedStrings;
-using IcidErrorCodes = System.Collections.Generic.Dictionary<string, string>;
 
 namespace Mobile.Connection.Connection.CId.Translators
 {
@@ -18,7 +17,7 @@ namespace Mobile.Connection.Connection.CId.Translators
         /// The table is built on first use. The two CTID lookup failures share one message, so
         /// users cannot tell which part was wrong.
         /// </summary>
-        private Dictionary<string, string> ErrorMappings => _errorMappings ?? (_errorMappings = new IcidErrorCodes
+        private Dictionary<string, string> ErrorMappings => _errorMappings ?? (_errorMappings = new Dictionary<string, string>
         {
             {"CH_EMAIL_INVALID", MobileStrings.HubErrorMessageTranslator_InvalidEmailAddress},
             {"CH_EMAIL_ALREADY_EXISTS", MobileStrings.HubErrorMessageTranslator_EmailAlreadyExists},
