@@ -181,20 +181,20 @@ namespace Mobile.Connection.Connection.PipelineManagement
             PipelineFailureMessageReceived.Raise(pipelineFailureMessage);
         }
 
-        private void onPipelineMessageReceived(ReceivedResponseOrEventPipelineMessage orEventPipelineMessage)
+        private void onPipelineMessageReceived(ReceivedResponseOrEventPipelineMessage responseOrEventPipelineMessage)
         {
             // Inbound messages reach here through the main-thread dispatch handler; this asserts
             // that ordering held.
             ThreadAssert.IsMain();
-            PipelineMessageReceived.Raise(orEventPipelineMessage);
+            PipelineMessageReceived.Raise(responseOrEventPipelineMessage);
             // Listeners see the message first; the maintenance check runs after them on every
             // error response.
-            tryRaiseErrorResponseEvent(orEventPipelineMessage);
+            tryRaiseErrorResponseEvent(responseOrEventPipelineMessage);
         }
 
-        private void tryRaiseErrorResponseEvent(ReceivedResponseOrEventPipelineMessage orEventPipelineMessage)
+        private void tryRaiseErrorResponseEvent(ReceivedResponseOrEventPipelineMessage responseOrEventPipelineMessage)
         {
-            if (orEventPipelineMessage.ResponseOrEvent is Core.Protobuf.Common.IErrorResponse errorResponse)
+            if (responseOrEventPipelineMessage.ResponseOrEvent is Core.Protobuf.Common.IErrorResponse errorResponse)
             {
                 _maintenanceErrorResponseEventSource.RaiseMaintenanceErrorResponseReceivedIfNeeded(errorResponse.ErrorCode);
             }
