@@ -11,7 +11,7 @@ namespace Mobile.Connection.Connection.Factories
 {
     /// <inheritdoc cref="ISocketFactory" />
     /// <summary>
-    /// Creates <see cref="ISocket"/> that communicate with handler via mibile logic classes.
+    /// Creates <see cref="ISocket"/> that communicate with handler via mobile logic classes.
     /// </summary>
     [Export(typeof(ISocketFactory))]
     public sealed class MobileSocketFactory : ISocketFactory

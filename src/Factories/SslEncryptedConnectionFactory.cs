@@ -9,7 +9,7 @@ namespace Mobile.Connection.Connection.Factories
 {
     /// <inheritdoc cref="ISslConnectionFactory" />
     /// <summary>
-    /// Creates <see cref="ISslStream"/> that communicate with handler via mibile logic classes.
+    /// Creates <see cref="ISslStream"/> that communicate with handler via mobile logic classes.
     /// </summary>
     [Export(typeof(ISslConnectionFactory))]
     public sealed class SslEncryptedConnectionFactory : ISslConnectionFactory

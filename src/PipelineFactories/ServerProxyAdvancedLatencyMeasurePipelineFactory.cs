@@ -14,7 +14,7 @@ namespace Mobile.Connection.Connection.PipelineFactories
 {
     /// <inheritdoc cref="IServerProxyAdvancedLatencyMeasurePipelineFactory" />
     /// <summary>
-    /// Factory for special pipeline which Measures a newtork latency between server and proxy.
+    /// Factory for special pipeline which measures the network latency between server and proxy.
     /// </summary>
     [Export(typeof(IServerProxyAdvancedLatencyMeasurePipelineFactory))]
     public sealed class ServerProxyAdvancedLatencyMeasurePipelineFactory : IServerProxyAdvancedLatencyMeasurePipelineFactory
